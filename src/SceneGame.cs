@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class SceneGame : MonoBehaviour
+{
+
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class SceneMainMenu : SceneBase
+{
+
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+
+}
