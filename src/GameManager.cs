@@ -1510,32 +1510,6 @@ public class GameManager : GameManagerBase
             }
         }
 
-        // Whenever the current model is active, this branch returns before the image-target scan
-        // below, so while the model is showing, the targets are never searched and
-        // isAttachingTarget is forced back to false each step.
-        if (currentEarth != null && currentEarth.activeSelf == true)
-        {
-            isAttachingTarget = false;
-            if (fitFinishFlag)
-            {
-                return;
-            }
-
-            // The tracked model counts lost time for one second before DetachToTarget starts
-            // easing it back. lostTargetTime is reset to 0 on every frame a target is found and
-            // whenever SwitchMode changes the mode.
-            if (lostTargetTime < 1.0f)
-            {
-                lostTargetTime += Time.deltaTime;
-
-            }
-            else
-            {
-                DetachToTarget();
-            }
-            return;
-        }
-
         //非模式模型拖起后
         GameObject selectGo = null;
         //遍历子物体查找被选中物体

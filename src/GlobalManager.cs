@@ -124,14 +124,12 @@ public class GlobalManager : MonoBehaviour
     {
         string sizeChar = "Mb";
         // Values under 0.01 Mb fall through to Kb, then to Bytes. For example, 5,000 bytes gives
-        // about 0.0048 Mb, so it becomes 4.00Kb.
+        // about 0.0048 Mb, so it becomes 4.88Kb.
         double endNum = byteNum/1024.0/1024.0;
         if (endNum < 0.01f)
         {
             sizeChar = "Kb";
-            // This uses integer division, so the Kb figure is whole: 1,536 bytes shows 1.00Kb, not
-            // 1.50Kb.
-            endNum = byteNum/1024;
+            endNum = byteNum/1024.0;
             if (endNum < 0.01f)
             {
                 sizeChar = "Bytes";

@@ -1,4 +1,5 @@
 using UnityEngine;
+using ControlType = ExhibitionInput.ControlType;
 
 namespace ARGlobe
 {
