@@ -1362,6 +1362,7 @@ public class GameManager : GameManagerBase
             fitFinishFlag = true;
             earthRoot.transform.position = earthBackupPostion;
             earthRoot.transform.localScale = earthBackupScale;
+            earthRoot.transform.rotation = Quaternion.Euler(earthBackupRotation.eulerAngles.x, earthBackupRotation.eulerAngles.y + longitude, earthBackupRotation.eulerAngles.z);
             cameraBackPos = earthRoot.transform.position + new Vector3(0, 0.1f, -4.5f);
             earthCameraGo.transform.position = cameraBackPos;
             earthCameraGo.transform.LookAt(earthRoot.transform.position);

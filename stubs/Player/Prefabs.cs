@@ -71,7 +71,8 @@ namespace Player
             return root;
         }
 
-        // A mode model, hidden until a marker is seen: Sphere01 holds the tappable objects, each with the asset paths
+        // A mode model, hidden until a marker is seen: Sphere01 holds the tappable objects (with their colliders, as the
+        // objects stay inactive until then), each with the asset paths
         // of its texts and sounds in the mode's data folder.
         private static GameObject BuildMode(string mode, string[] names, Vector3[] positions, float scale, bool country)
         {
@@ -83,6 +84,7 @@ namespace Player
                 var item = Child(names[i], sphere, positions[i]);
                 item.transform.localScale = Vector3.one * (country || i > 0 ? scale : scale * 2.5f);
                 item.AddComponent<MeshRenderer>();
+                item.AddComponent<BoxCollider>();
                 var data = item.AddComponent<EarthDataPath>();
                 data.descriptionPath = new List<string> { folder + "text/" + names[i] + ".txt" };
                 data.audioPath = new List<string> { folder + "audio/" + names[i] + "_1.mp3" };
