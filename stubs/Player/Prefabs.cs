@@ -26,10 +26,11 @@ namespace Player
                 Scenes.Hidden(Scenes.Ui("Download", button, typeof(Image)));
                 return button;
             });
-            Resources.RegisterPrefab("mode0", () => BuildMode("mode0", new[] { "france", "china" }, new[] { new Vector3(0f, 0f, -0.5f), new Vector3(0.45f, 0.2f, -0.2f) }, 0.3f, true));
-            Resources.RegisterPrefab("mode3", () => BuildMode("mode3", new[] { "sun", "mercury", "venus", "earth", "mars", "jupiter" },
-                new[] { Vector3.zero, new Vector3(0.5f, 0f, 0f), new Vector3(0.8f, 0f, 0f), new Vector3(1.1f, 0f, 0f), new Vector3(1.4f, 0f, 0f), new Vector3(1.9f, 0f, 0f) }, 0.2f, false));
-            Resources.RegisterPrefab("mode5", () => BuildMode("mode5", new[] { "earth", "moon" }, new[] { Vector3.zero, new Vector3(1f, 0f, 0f) }, 0.3f, false));
+            Resources.RegisterPrefab("mode0", () => BuildMode("mode0", true, "france", 0f, 0f, -0.5f, 0.3f, "china", 0.45f, 0.2f, -0.2f, 0.3f));
+            Resources.RegisterPrefab("mode1", () => BuildMode("mode1", false, "tower", 0f, 0f, -0.5f, 0.3f, "wall", -0.45f, 0.2f, -0.2f, 0.3f));
+            Resources.RegisterPrefab("mode3", () => BuildMode("mode3", false, "sun", 0f, 0f, 0f, 0.5f, "mercury", 0.5f, 0f, 0f, 0.2f, "venus", 0.8f, 0f, 0f, 0.2f,
+                "earth", 1.1f, 0f, 0f, 0.2f, "mars", 1.4f, 0f, 0f, 0.2f, "jupiter", 1.9f, 0f, 0f, 0.2f));
+            Resources.RegisterPrefab("mode5", () => BuildMode("mode5", false, "earth", 0f, 0f, 0f, 0.75f, "moon", 1f, 0f, 0f, 0.3f));
         }
 
         private static GameObject Child(string name, GameObject parent, Vector3 position)
@@ -72,30 +73,31 @@ namespace Player
         }
 
         // A mode model, hidden until a marker is seen: Sphere01 holds the tappable objects (with their colliders, as the
-        // objects stay inactive until then), each with the asset paths
-        // of its texts and sounds in the mode's data folder.
-        private static GameObject BuildMode(string mode, string[] names, Vector3[] positions, float scale, bool country)
+        // objects stay inactive until then), each with the asset paths of its texts and sounds in the mode's data
+        // folder. Each object is given as its name, local position x, y, z and scale.
+        private static GameObject BuildMode(string mode, bool country, params object[] objects)
         {
             var root = Scenes.Hidden(new GameObject(mode));
             var sphere = Child("Sphere01", root, Vector3.zero);
             string folder = "Assets/earth/" + mode + "_data/";
-            for (int i = 0; i < names.Length; i++)
+            for (int i = 0; i < objects.Length; i += 5)
             {
-                var item = Child(names[i], sphere, positions[i]);
-                item.transform.localScale = Vector3.one * (country || i > 0 ? scale : scale * 2.5f);
+                string name = (string)objects[i];
+                var item = Child(name, sphere, new Vector3((float)objects[i + 1], (float)objects[i + 2], (float)objects[i + 3]));
+                item.transform.localScale = Vector3.one * (float)objects[i + 4];
                 item.AddComponent<MeshRenderer>();
                 item.AddComponent<BoxCollider>();
                 var data = item.AddComponent<EarthDataPath>();
-                data.descriptionPath = new List<string> { folder + "text/" + names[i] + ".txt" };
-                data.audioPath = new List<string> { folder + "audio/" + names[i] + "_1.mp3" };
+                data.descriptionPath = new List<string> { folder + "text/" + name + ".txt" };
+                data.audioPath = new List<string> { folder + "audio/" + name + "_1.mp3" };
                 if (country)
                 {
-                    data.descriptionPath.Add(folder + "text/" + names[i] + "_2.txt");
-                    data.audioPath.Add(folder + "audio/" + names[i] + "_2.mp3");
+                    data.descriptionPath.Add(folder + "text/" + name + "_2.txt");
+                    data.audioPath.Add(folder + "audio/" + name + "_2.mp3");
                 }
-                data.flagPath = country ? folder + "flag/" + names[i] + ".png" : string.Empty;
-                data.signAudioPath = folder + "audio/" + names[i] + "_name.mp3";
-                data.soundAudioPath = folder + "audio/" + names[i] + "_sound.mp3";
+                data.flagPath = country ? folder + "flag/" + name + ".png" : string.Empty;
+                data.signAudioPath = folder + "audio/" + name + "_name.mp3";
+                data.soundAudioPath = folder + "audio/" + name + "_sound.mp3";
             }
             return root;
         }
