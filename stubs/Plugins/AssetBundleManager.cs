@@ -32,7 +32,10 @@ namespace AssetBundles
             Error = error;
         }
 
-        public override bool IsDone() { return true; }
+        readonly int frame = Time.frameCount;
+
+        // The asset is ready on the next frame, as an asynchronous load is.
+        public override bool IsDone() { return Time.frameCount > frame; }
         public T GetAsset<T>() where T : UnityEngine.Object { return asset as T; }
     }
 

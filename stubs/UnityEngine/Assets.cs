@@ -72,11 +72,13 @@ namespace UnityEngine
         }
         public static ResourceRequest LoadAsync<T>(string path) where T : Object { return new ResourceRequest { a = Load(path, typeof(T)) }; }
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation().Done(); }
+        // The live objects, inactive ones included (prefab templates left out).
         public static T[] FindObjectsOfTypeAll<T>() where T : Object
         {
             var l = new List<T>();
             foreach (var g in Eng.all)
             {
+                if (g.transform.root.gameObject.scn == Eng.Tpl) continue;
                 if (g is T) l.Add(g as T);
                 foreach (var c in g.comps) if (c is T) l.Add(c as T);
             }
