@@ -69,7 +69,8 @@ namespace ARGlobe.Tests
         {
             float end = Time.realtimeSinceStartup + seconds;
             while (!condition() && Time.realtimeSinceStartup < end) Host.Wait(0.05f);
-            Assert.True(condition(), "timed out");
+            if (condition()) return;
+            lock (Debug.History) Assert.Fail("timed out after: " + string.Join("\n", Debug.History.Skip(Debug.History.Count - 15)));
         }
 
         public static GameObject Find(string name)

@@ -16,6 +16,8 @@ namespace Player
     {
         private readonly string root;
         private readonly HttpListener listener = new HttpListener();
+        // The product whose serials the activation server knows, fixed when it starts.
+        private readonly string product = AppConst.ProductType;
 
         /// <summary>
         /// CDN paths (relative to the CDN root) answered to a GET with 200, in order. Lock it to read.
@@ -99,7 +101,7 @@ namespace Player
                 else if (path == "/ActivatePackage.ashx")
                 {
                     // A licence server: no serial is ever accepted.
-                    Send(resp, 200, q["product"] == AppConst.ProductType ? "{\"_no\":4002}" : "{\"_no\":4008}", "application/json");
+                    Send(resp, 200, q["product"] == product ? "{\"_no\":4002}" : "{\"_no\":4008}", "application/json");
                 }
                 else if (path == "/GetUserActivate.ashx")
                 {
