@@ -5,22 +5,13 @@ using UnityEngine;
 /// </summary>
 public class UnityAllSceneSingleton<T> : MonoBehaviour where T : Component
 {
-    private static T _Instance;
-
     public static T Instance
     {
         get
         {
-            if (_Instance == null)
-            {
-                _Instance = Object.FindObjectOfType<T>();
-                if (_Instance == null)
-                {
-                    _Instance = new GameObject(typeof(T).Name).AddComponent<T>();
-                }
-                DontDestroyOnLoad(_Instance.gameObject);
-            }
-            return _Instance;
+            T instance = UnitySceneSingleton<T>.Instance;
+            DontDestroyOnLoad(instance.gameObject);
+            return instance;
         }
     }
 }
