@@ -6,8 +6,6 @@ namespace EasyAR
 {
     public enum StorageType
     {
-        App,
-        Assets,
         Absolute
     }
 

@@ -8,7 +8,6 @@ namespace cn.sharesdk.unity3d
 {
     public enum ResponseState
     {
-        Begin,
         Success,
         Fail,
         Cancel
@@ -16,22 +15,12 @@ namespace cn.sharesdk.unity3d
 
     public enum PlatformType
     {
-        Unknown = 0,
-        SinaWeibo = 1,
-        QZone = 6,
-        WeChat = 22,
-        WeChatMoments = 23,
-        QQ = 24
+        Unknown = 0
     }
 
     public static class ContentType
     {
-        public const int Auto = 0;
-        public const int Text = 1;
         public const int Image = 2;
-        public const int Webpage = 4;
-        public const int Music = 5;
-        public const int Video = 6;
     }
 
     public class ShareContent

@@ -142,7 +142,6 @@ namespace UnityEngine
     {
         internal byte[] b = new byte[0];
         internal TextAsset() { }
-        public byte[] bytes { get { return b; } }
         public string text
         {
             get { int o = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0; return Encoding.UTF8.GetString(b, o, b.Length - o); }
@@ -162,7 +161,7 @@ namespace UnityEngine
         public int height { get { return h; } }
     }
 
-    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
     public sealed class Texture2D : Texture
     {

@@ -41,12 +41,9 @@ namespace UnityEngine
             if (g != null) g.transform.root.go.scn = Eng.Ddol;
         }
         public static Object Instantiate(Object original) { return Eng.Clone(original, null); }
-        public static Object Instantiate(Object original, Transform parent) { return Eng.Clone(original, parent); }
         public static T Instantiate<T>(T original) where T : Object { return (T)Eng.Clone(original, null); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Eng.Clone(original, parent); }
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
         public static Object FindObjectOfType(Type type) { var a = FindObjectsOfType(type); return a.Length > 0 ? a[0] : null; }
-        public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
         public static Object[] FindObjectsOfType(Type type)
         {
             var l = new List<Object>();
@@ -69,7 +66,6 @@ namespace UnityEngine
         internal Eng.Scn scn;
         public string tag { get; set; } = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] components)
         {
             nm = name;
@@ -80,7 +76,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return (Transform)comps[0]; } }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return act; } }
         public bool activeInHierarchy
         {
@@ -136,11 +131,8 @@ namespace UnityEngine
         internal GameObject go;
         public GameObject gameObject { get { return go; } }
         public Transform transform { get { return go != null ? go.transform : null; } }
-        public string tag { get { return go.tag; } set { go.tag = value; } }
         public T GetComponent<T>() { return go.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return go.GetComponent(type); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
     }
 
     public class Behaviour : Component
@@ -173,23 +165,15 @@ namespace UnityEngine
             c.Step();
             return c;
         }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Finish(); }
-        public void StopCoroutine(IEnumerator routine) { if (cos != null) foreach (var c in cos.ToArray()) if (c.root == routine) c.Finish(); }
         public void StopAllCoroutines() { if (cos != null) foreach (var c in cos.ToArray()) c.Finish(); }
 
         public void Invoke(string methodName, float time) { Eng.invokes.Add(new Eng.Inv { b = this, m = methodName, at = Time.time + time }); }
-        public void CancelInvoke() { Eng.invokes.RemoveAll(i => i.b == this); }
-        public void CancelInvoke(string methodName) { Eng.invokes.RemoveAll(i => i.b == this && i.m == methodName); }
-        public bool IsInvoking() { return Eng.invokes.Exists(i => i.b == this); }
-        public bool IsInvoking(string methodName) { return Eng.invokes.Exists(i => i.b == this && i.m == methodName); }
         public static void print(object message) { Debug.Log(message); }
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute

@@ -78,12 +78,6 @@ namespace UnityEngine
             Application.quitRequested = false; Application.lastOpenedURL = null;
         }
 
-        // Extra to the contract: sends OnApplicationPause(paused) to every enabled behaviour.
-        public static void ApplicationPause(bool paused)
-        {
-            foreach (var b in Eng.behs.ToArray()) if (b.on && !b.dead) Eng.Call(b, "OnApplicationPause", paused);
-        }
-
         static void Starts()
         {
             while (Eng.startQ.Count > 0)
@@ -167,7 +161,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator root;
         readonly Stack<IEnumerator> st = new Stack<IEnumerator>();
         List<Coroutine> waiters;
         // kind: 1 next frame, 2 seconds, 3 WWW/AsyncOperation, 4 end of frame, 5 fixed update, 6 another coroutine
@@ -176,7 +169,7 @@ namespace UnityEngine
         internal object wait;
         internal bool done;
 
-        internal Coroutine(MonoBehaviour b, IEnumerator r) { owner = b; root = r; st.Push(r); }
+        internal Coroutine(MonoBehaviour b, IEnumerator r) { owner = b; st.Push(r); }
 
         internal void Step()
         {

@@ -9,10 +9,10 @@ using System.Threading;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+    public enum RuntimePlatform { WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum KeyCode { None = 0, Return = 13, Escape = 27, Space = 32, Mouse0 = 323 }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum KeyCode { Escape = 27 }
+    public enum TouchPhase { Began, Moved, Stationary, Ended }
 
     public static class Application
     {
@@ -84,12 +84,6 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) { Set(key, "i" + value.ToString(CultureInfo.InvariantCulture)); }
         public static int GetInt(string key, int defaultValue = 0) { var v = Get(key, 'i'); return v != null ? int.Parse(v, CultureInfo.InvariantCulture) : defaultValue; }
-        public static void SetFloat(string key, float value) { Set(key, "f" + value.ToString("R", CultureInfo.InvariantCulture)); }
-        public static float GetFloat(string key, float defaultValue = 0) { var v = Get(key, 'f'); return v != null ? float.Parse(v, CultureInfo.InvariantCulture) : defaultValue; }
-        public static void SetString(string key, string value) { Set(key, "s" + value); }
-        public static string GetString(string key, string defaultValue = "") { return Get(key, 's') ?? defaultValue; }
-        public static bool HasKey(string key) { lock (L) return D().ContainsKey(key); }
-        public static void DeleteKey(string key) { lock (L) { D().Remove(key); Save(); } }
         public static void Save()
         {
             lock (L)
@@ -117,7 +111,7 @@ namespace UnityEngine
         static bool pendHeld, held, was;
         static Dictionary<string, float> pendAx = new Dictionary<string, float>(), ax = new Dictionary<string, float>();
         static Touch[] pendT = new Touch[0], cur = new Touch[0];
-        static HashSet<KeyCode> pendK = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), prev = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+        static HashSet<KeyCode> pendK = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
 
         public static void SetMouse(Vector3 position, bool held) { pendPos = position; pendHeld = held; }
         public static void SetAxis(string axis, float value) { pendAx[axis] = value; }
@@ -129,11 +123,10 @@ namespace UnityEngine
             was = held; held = pendHeld; pos = pendPos;
             ax = pendAx; pendAx = new Dictionary<string, float>();
             cur = pendT; pendT = new Touch[0];
-            up = prev; prev = new HashSet<KeyCode>();
             down = pendK; pendK = new HashSet<KeyCode>();
         }
-        internal static void EndFrame() { ax.Clear(); cur = new Touch[0]; prev = down; down = new HashSet<KeyCode>(); up.Clear(); }
-        internal static void Clear() { pendHeld = held = was = false; pendPos = pos = Vector3.zero; pendAx.Clear(); pendT = new Touch[0]; pendK.Clear(); EndFrame(); prev.Clear(); }
+        internal static void EndFrame() { ax.Clear(); cur = new Touch[0]; down = new HashSet<KeyCode>(); }
+        internal static void Clear() { pendHeld = held = was = false; pendPos = pos = Vector3.zero; pendAx.Clear(); pendT = new Touch[0]; pendK.Clear(); EndFrame(); }
 
         public static Vector3 mousePosition { get { return cur.Length > 0 ? (Vector3)cur[0].position : pos; } }
         public static bool GetMouseButton(int button) { return button == 0 && held; }
@@ -142,10 +135,7 @@ namespace UnityEngine
         public static float GetAxis(string axisName) { float v; return ax.TryGetValue(axisName, out v) ? v : 0; }
         public static int touchCount { get { return cur.Length; } }
         public static Touch GetTouch(int index) { return cur[index]; }
-        public static Touch[] touches { get { return (Touch[])cur.Clone(); } }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-        public static bool GetKey(KeyCode key) { return down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
     }
 
     // Fetches http:// and file:// URLs on a worker thread.

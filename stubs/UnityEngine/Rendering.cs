@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3 }
 
     public class Camera : Behaviour
     {
@@ -42,11 +42,7 @@ namespace UnityEngine
     {
         internal Collider c;
         internal float d;
-        internal Vector3 p;
-        public Collider collider { get { return c; } }
         public Transform transform { get { return c != null ? c.transform : null; } }
-        public Vector3 point { get { return p; } }
-        public float distance { get { return d; } }
     }
 
     public static class Physics
@@ -64,7 +60,7 @@ namespace UnityEngine
                         if (b != null && b.enabled && b.Hit(ray, out d) && d <= maxDistance && (!any || d < hitInfo.d))
                         {
                             any = true;
-                            hitInfo = new RaycastHit { c = b, d = d, p = ray.GetPoint(d) };
+                            hitInfo = new RaycastHit { c = b, d = d };
                         }
                     }
             return any;
@@ -153,7 +149,6 @@ namespace UnityEngine
             if (Can(clip)) until = Time.realtimeSinceStartup + delay + clip.length;
         }
         public void Stop() { until = -1; }
-        public void PlayOneShot(AudioClip clip) { if (Can(clip)) until = Math.Max(until, Time.realtimeSinceStartup + clip.length); }
         bool Can(AudioClip c)
         {
             if (c == null) return false;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space { World, Self }
+    public enum Space { Self }
 
     public class Transform : Component, IEnumerable
     {
@@ -35,7 +35,6 @@ namespace UnityEngine
         }
         public Vector3 lossyScale { get { return par == null ? ls : Vector3.Scale(par.lossyScale, ls); } }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return lr.eulerAngles; } set { lr = Quaternion.Euler(value); } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 right { get { return rotation * Vector3.right; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
@@ -50,7 +49,6 @@ namespace UnityEngine
             if (par != null) position = par.InverseTransformPoint(position);
             return Div(Quaternion.Inverse(lr) * (position - lp), ls);
         }
-        public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
         static Vector3 Div(Vector3 a, Vector3 b) { return new Vector3(b.x == 0 ? 0 : a.x / b.x, b.y == 0 ? 0 : a.y / b.y, b.z == 0 ? 0 : a.z / b.z); }
 
         public void SetParent(Transform parent) { SetParent(parent, true); }
@@ -84,7 +82,6 @@ namespace UnityEngine
 
         public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) { Rot(Quaternion.Euler(eulers), relativeTo); }
         public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self) { Rot(Quaternion.Euler(xAngle, yAngle, zAngle), relativeTo); }
-        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self) { Rot(Quaternion.AngleAxis(angle, axis), relativeTo); }
         void Rot(Quaternion q, Space s) { if (s == Space.Self) lr = lr * q; else rotation = q * rotation; }
 
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
@@ -94,8 +91,6 @@ namespace UnityEngine
             rotation = q * rotation;
         }
 
-        public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-        public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
         public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)
         {

@@ -13,7 +13,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> l = new List<UnityAction>();
         public void AddListener(UnityAction call) { l.Add(call); }
-        public void RemoveListener(UnityAction call) { l.Remove(call); }
         public void RemoveAllListeners() { l.Clear(); }
         public void Invoke() { foreach (var a in l.ToArray()) a(); }
     }
@@ -112,7 +111,6 @@ namespace UnityEngine
         internal static void Clear() { Shown = new List<string>(); pass = new List<string>(); pressed.Clear(); }
 
         public static void Box(Rect position, string text) { pass.Add(text ?? ""); }
-        public static void Label(Rect position, string text) { pass.Add(text ?? ""); }
         public static bool Button(Rect position, string text) { pass.Add(text ?? ""); return pressed.Remove(text); }
     }
 }
