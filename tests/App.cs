@@ -23,6 +23,7 @@ namespace ARGlobe.Tests
             GlobalManager.newVersionUpdate = GlobalManager.getUserActive = GlobalManager.VerifyFlag = false;
             AppConst.RemoteBuildVersion = "1.0";
             AppConst.ForcedUpdating = false;
+            if (Data != null) try { Directory.Delete(Data, true); } catch (IOException) { }
             Data = Path.Combine(Path.GetTempPath(), "arglobe-test-" + Guid.NewGuid().ToString("N"));
             Host.Boot(Data, platform, online);
             if (toMenu) Until(() => GameObject.Find("Button_Start") != null, 20);

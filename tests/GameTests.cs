@@ -227,6 +227,10 @@ namespace ARGlobe.Tests
             int sounds = Debug.History.Count(l => l.Contains("[audio] play earth_sound"));
             App.Do("tap 960 540");
             Assert.Equal(sounds + 1, Debug.History.Count(l => l.Contains("[audio] play earth_sound")));
+            App.Do("click Button_Camera2");
+            Assert.True(File.Exists(Path.Combine(App.Data, "screenshot.png")));
+            App.Do("click Button_Switch2");
+            Assert.True(App.Find("RealityImage").activeSelf);
             App.Do("click Button_Back2");
             Assert.False(App.Find("ExhibitionPanel").activeSelf);
             Assert.True(App.Find("GameStatePanel").activeSelf);

@@ -13,10 +13,11 @@ namespace ARGlobe.Tests
     // the size helpers.
     public class RulesTests
     {
-        // A copy of the sample CDN served by a second stand-in server, for content that differs from the sample.
+        // A copy of the sample CDN (kept in the test's data folder, which the next launch removes) served by a second
+        // stand-in server, for content that differs from the sample.
         private static StandInServer CopyCdn(out string root)
         {
-            root = Path.Combine(Path.GetTempPath(), "arglobe-cdn-" + Guid.NewGuid().ToString("N"));
+            root = Path.Combine(App.Data, "cdn-copy");
             string source = Host.FindUp("stubs/cdn");
             foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
             {
