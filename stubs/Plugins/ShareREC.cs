@@ -28,21 +28,18 @@ namespace cn.sharerec
         static string text;
         static bool shareAfterUpload;
 
-        public static bool IsRecording { get; private set; }
         public static MP4 LastVideo { get; private set; }
 
         public static bool IsAvailable() { return true; }
 
         public static void StartRecorder()
         {
-            IsRecording = true;
             Debug.Log("[ShareREC] recorder started");
             if (OnRecorderStartedHandler != null) OnRecorderStartedHandler();
         }
 
         public static void StopRecorder()
         {
-            IsRecording = false;
             LastVideo = new MP4(Application.persistentDataPath + "/sharerec.mp4");
             Debug.Log("[ShareREC] recorder stopped, video " + LastVideo.getLocalPath());
             if (OnRecorderStoppedHandler != null) OnRecorderStoppedHandler();
