@@ -73,11 +73,14 @@ namespace ARGlobe.Tests
         }
 
         [Fact]
-        public void MouseZoomStopsAtItsBounds()
+        public void MouseDragTurnsTheSameWayAfterATiltAndZoomStopsAtItsBounds()
         {
             App.Game("WindowsEditor");
             App.LandAndRest();
             Camera camera = GameManager.earthCamera;
+            App.Do("drag 0 20");
+            App.Do("drag 40 0");
+            Assert.True(camera.transform.position.x < -0.3f);
             App.Do("drag 0 100");
             Assert.True(Mathf.Abs(camera.transform.position.y) > 1f);
             App.Do("zoom 30");

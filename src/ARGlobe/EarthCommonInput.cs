@@ -48,8 +48,8 @@ namespace ARGlobe
             if (controlType == ControlType.mouseControl)
             {
                 // Skipping here stops a click or drag on a UI element from also rotating the globe
-                // or selecting an object.
-                if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject())
+                // or selecting an object. A release over the UI still ends the press below.
+                if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject() && !Input.GetMouseButtonUp(0))
                 {
                     return;
                 }
@@ -79,10 +79,10 @@ namespace ARGlobe
                         GameManager.Instance.earthCameraGo.transform.RotateAround(transform.position, -GameManager.Instance.earthCameraGo.transform.right, eulerY);
                         
                         var dir = GameManager.Instance.earthCameraGo.transform.rotation;
-                        // eulerAngles.x is reported from 0 to 360, so reverseFlag is set whenever
-                        // that value exceeds 90. The flag then inverts the yaw axis for later
-                        // horizontal drags.
-                        float result = dir.eulerAngles.x;
+                        // As on touch, reverseFlag is set when the camera's up is more than 90
+                        // degrees from this object's up, that is when the camera has pitched over
+                        // the pole. The flag then inverts the yaw axis for later horizontal drags.
+                        float result = Mathf.Acos(Vector3.Dot(dir * Vector3.up, transform.up)) * Mathf.Rad2Deg;
                         if (Mathf.Abs(result) > 90f)
                             reverseFlag = true;
                         else
@@ -152,8 +152,9 @@ namespace ARGlobe
                     return;
                 }
                 // Only the first finger is tested against the UI, so a second finger resting on a
-                // button still zooms.
-                if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId))
+                // button still zooms. A single finger lifted over the UI still ends the press below.
+                if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId)
+                    && !(Input.touchCount == 1 && Input.GetTouch(0).phase == TouchPhase.Ended))
                 {
                     return;
                 }

@@ -39,8 +39,10 @@ namespace UnityEngine.EventSystems
     {
         static EventSystem cur;
         public static EventSystem current { get { if (cur == null) cur = new EventSystem(); return cur; } set { cur = value; } }
-        public bool IsPointerOverGameObject() { return false; }
-        public bool IsPointerOverGameObject(int pointerId) { return false; }
+        // Nothing lays the UI out here, so whether the pointer is over a UI element is set from outside.
+        public bool pointerOverUI { get; set; }
+        public bool IsPointerOverGameObject() { return pointerOverUI; }
+        public bool IsPointerOverGameObject(int pointerId) { return pointerOverUI; }
 
         // A UI click: the first object from go upward with an enabled click handler gets it on every such component.
         public static void Click(GameObject go)
