@@ -27,6 +27,7 @@ public class ModeResourcesManager : MonoBehaviour
 
     private Thread unCompressThread; //解压线程
     private bool threadFlag;
+    private bool unCompressFailed;
 
     /// <summary>
     /// At most this many WWW downloads run at once.
@@ -116,6 +117,11 @@ public class ModeResourcesManager : MonoBehaviour
         {
             yield return new WaitForEndOfFrame();
         }
+        // An archive that could not be unpacked leaves the module unfinished.
+        if (unCompressFailed)
+        {
+            yield break;
+        }
         GlobalManager.Instance.SaveFinishState(mode_name);
         // This throws if no handler is subscribed.
         finishDelegateEvent.Invoke();
@@ -186,10 +192,10 @@ public class ModeResourcesManager : MonoBehaviour
                 if (timeOut >= 30.0f)
                 {
                     Debug.Log(keyInList + " timeOut>=30.0 s :" + timeOut);
-                    // On a timeout the key is re-queued and its slot freed, but the stalled WWW is
-                    // never disposed.
+                    // On a timeout the key is re-queued, its slot freed and the stalled WWW disposed.
                     downLoadList.Add(keyInList);
                     downloadingDic.Remove(url);
+                    www.Dispose();
                     yield break;
                 }
             }
@@ -217,7 +223,10 @@ public class ModeResourcesManager : MonoBehaviour
                     // Zip data stays in memory and is unpacked into a folder named after the file
                     // with ".zip" removed.
                     var z = new ZipFileData(dataPath.Replace(".zip", string.Empty), new MemoryStream(www.bytes));
-                    zipDataQueue.Enqueue(z);
+                    lock (zipDataQueue)
+                    {
+                        zipDataQueue.Enqueue(z);
+                    }
                 }
                 else
                 {
@@ -254,6 +263,7 @@ public class ModeResourcesManager : MonoBehaviour
         StopUnCompressThread();
         unCompressThread = new Thread(OnUnCompressUpdate);
         threadFlag = true;
+        unCompressFailed = false;
         // Making it a background thread keeps it from holding the process open at exit.
         unCompressThread.IsBackground = true;
         unCompressThread.Start();
@@ -272,14 +282,24 @@ public class ModeResourcesManager : MonoBehaviour
     {
         while (threadFlag)
         {
-            // The main thread enqueues without taking this lock.
+            // The main thread takes the same lock to enqueue.
             lock (zipDataQueue)
             {
                 //此处，一次只解压一个
                 if (zipDataQueue.Count > 0)
                 {
                     var data = zipDataQueue.Dequeue();
-                    UnCompressInMemory(data.path, data.stream);
+                    // A corrupt archive or a wrong password is counted as done and marks the run
+                    // failed, so the waiting coroutine ends.
+                    try
+                    {
+                        UnCompressInMemory(data.path, data.stream);
+                    }
+                    catch (Exception e)
+                    {
+                        Debug.Log("解压失败 targetDirection=" + data.path + " err=" + e.Message);
+                        unCompressFailed = true;
+                    }
                     // Only this thread increments the counter; the main thread reads it in
                     // IsUnCompressFinish.
                     finishUnCompressCount++;

@@ -50,6 +50,7 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
     Thread unCompressThread = null;
     private readonly static object uncompress_lockObj = new object();
     private bool threadFlag = false;
+    private bool unCompressFailed = false;
     //解压队列
     private Queue<ZipFileData> zipDataQueue = new Queue<ZipFileData>();
 
@@ -95,6 +96,9 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
             if (www.error != null)
             {
                 Debug.Log("download commonConfigXml config.xml failed !!! www.error=" + www.error);
+                this.gameObject.AddComponent<GUIMessageBoxManager>();
+                GUIMessageBoxManager.Instance.Show(new Vector2(0, 0),
+                    new Vector2(1000, 300), "检测资源失败，请检查网络", () => { WWWerrorButton(); }, 1);
                 yield break;
             }
 
@@ -266,7 +270,7 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
                 Debug.Log("本地没有 " + filesXmlPath + " 这个文件，为什么会从本地加载？");
                 this.gameObject.AddComponent<GUIMessageBoxManager>();
                 GUIMessageBoxManager.Instance.Show(new Vector2(0, -Screen.height / 2), new Vector2(1000, 300),
-                     "本地文件错误，请联网重新下载", 1);
+                     "本地文件错误，请联网重新下载", () => { WWWerrorButton(); }, 1);
             }
         }
         float elapsedTime = Time.realtimeSinceStartup - startTime;
@@ -301,6 +305,7 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
                 errorStr = www.error;
                 Debug.Log("download remote file failed !!! error=" + errorStr + ",,,times=" + times + ",,,url="+url);
                 wwwConfigError = true;
+                www.Dispose();
                 www = null;
             }
             else
@@ -350,10 +355,11 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
             }
 
             //获取所有模式及其对应预制体名   
-             StartCoroutine(GetModeConfig(false));
-             while (modeDic.Count == 0)
+             yield return StartCoroutine(GetModeConfig(false));
+             //本地模式配置文件缺失时已提示返回主界面
+             if (modeDic.Count == 0)
              {
-                 yield return new WaitForEndOfFrame();
+                 yield break;
              }
 
             SceneLoading.finishDownloadCount = 0;
@@ -617,11 +623,11 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
                 //点开始游戏才获取对应模式列表
 
 
-                StartCoroutine(GetModeConfig(true));
-
-                while (modeDic.Count == 0)
+                yield return StartCoroutine(GetModeConfig(true));
+                //模式配置文件获取失败时已提示返回主界面
+                if (modeDic.Count == 0)
                 {
-                    yield return new WaitForEndOfFrame();
+                    yield break;
                 }
 
                 Debug.Log("读取到模式数量为：" + modeDic.Count);
@@ -1024,7 +1030,8 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
 
             string sourceFile = Util.PersistentDataPath + AppConst.remoteFilesXml;
             string localFilesXmlPath = Util.PersistentDataPath + AppConst.localFilesXml;
-            if (File.Exists(sourceFile))
+            //有包解压失败时不更新本地资源列表，下次启动重新下载
+            if (File.Exists(sourceFile) && !unCompressFailed)
             {
                 File.Copy(sourceFile, localFilesXmlPath, true);
                 File.Delete(sourceFile);
@@ -1127,11 +1134,14 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
         {
             Debug.Log("开始WWW下载: url="+url);
             //进度通知
+            float lastProgress = 0f;
             while (!www.isDone)
             {
-                long size = (long)(long.Parse(file_size) * www.progress);
+                float progress = www.progress;
+                long size = (long)(long.Parse(file_size) * progress);
               
-                if(wwwDownloadedSizeDic[keyInList] == size)
+                //以进度判断是否停滞：识别图包的大小记为0，估算的已下载大小始终为0
+                if(progress == lastProgress)
                 {
                     timeOut = Time.realtimeSinceStartup - startTime;
                     if (timeOut >= 30.0f)
@@ -1148,6 +1158,7 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
                     startTime = Time.realtimeSinceStartup;
                 }
                 wwwDownloadedSizeDic[keyInList] = size;
+                lastProgress = progress;
                 yield return new WaitForEndOfFrame();
             }
 
@@ -1163,7 +1174,10 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
                     if (url.EndsWith(".zip"))
                     {
                         ZipFileData zipData = new ZipFileData(dataPath.Replace(".zip", string.Empty), new System.IO.MemoryStream(www.bytes));
-                        zipDataQueue.Enqueue(zipData);
+                        lock (zipDataQueue)
+                        {
+                            zipDataQueue.Enqueue(zipData);
+                        }
                     }
                     else
                     {
@@ -1205,6 +1219,7 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
 
         unCompressThread = new Thread(OnUnCompressUpdate);
         threadFlag = true;
+        unCompressFailed = false;
         unCompressThread.IsBackground = true;
         unCompressThread.Start();
     }
@@ -1227,7 +1242,16 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
                 if (zipDataQueue.Count > 0)
                 {
                     ZipFileData zipData = zipDataQueue.Dequeue();
-                    UnCompressInMemory(zipData.path, zipData.stream);
+                    //包损坏或密码错误时记为已处理，等待的协程才能结束
+                    try
+                    {
+                        UnCompressInMemory(zipData.path, zipData.stream);
+                    }
+                    catch (System.Exception e)
+                    {
+                        Debug.Log("解压失败 targetDirection=" + zipData.path + " err=" + e.Message);
+                        unCompressFailed = true;
+                    }
 
                     SceneLoading.finishUnCompressCount++;
                 }
@@ -1682,7 +1706,7 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
         AssetBundleRequest request = assetBundle.LoadAssetAsync<T>(assetName);
         while (!request.isDone)
         {
-            //不能有yield 导入模型后是不停的在等待新的yield
+            yield return new WaitForEndOfFrame();
         }
         callback(request.asset);
         assetBundle.Unload(false);

@@ -88,6 +88,43 @@ namespace ARGlobe.Tests
         }
 
         [Fact]
+        public void ModeListThatFailsToDownloadOffersTheWayBackToTheMenu()
+        {
+            App.Launch();
+            string root;
+            using (StandInServer cdn = CopyCdn(out root))
+            {
+                File.Delete(Path.Combine(root, "Android_v1/config.xml"));
+                AppConst.ApkUrl = cdn.BaseUrl + "cdn/Android";
+                App.Do("scene SceneGame");
+                App.Until(() => App.Shown("检测资源失败，请检查网络"));
+                App.Do("gui 确定");
+                App.Until(() => GameObject.Find("Button_Start") != null && GameObject.Find("SceneLoading") == null);
+            }
+        }
+
+        [Fact]
+        public void ModeArchiveThatCannotBeUnpackedEndsItsDownloadUnfinished()
+        {
+            App.Launch();
+            string root;
+            using (StandInServer cdn = CopyCdn(out root))
+            {
+                File.WriteAllText(Path.Combine(root, "Android_v1/v1_0/earth/mode5_data.zip"), "not a zip");
+                AppConst.ApkUrl = cdn.BaseUrl + "cdn/Android";
+                App.Enter();
+                App.Do("click Button_ModeArrow");
+                App.Do("click Button_Mode5/Download");
+                ModeResourcesManager manager = UnityEngine.Object.FindObjectOfType<ModeResourcesManager>();
+                App.Until(() => manager.IsDownFinish() && manager.IsUnCompressFinish());
+                App.Do("wait 0.2");
+                Assert.True(App.Logged("解压失败 targetDirection="));
+                Assert.False(GlobalManager.Instance.IsDownloadedAllResource("mode5"));
+                Assert.False(App.Find("Button_Mode5").GetComponent<UnityEngine.UI.Button>().interactable);
+            }
+        }
+
+        [Fact]
         public void CorruptLocalFileListIsDroppedAndTheFilesFetchedAgain()
         {
             App.Game();
