@@ -197,7 +197,7 @@ public class GameManager : GameManagerBase
             }
             else
             {
-                generatedEarthGo = tempe.gameObject;
+                generatedEarthGo = earte.gameObject;
             }
             currentEarth = generatedEarthGo;
             if (generatedEarthGo != null)
@@ -429,9 +429,8 @@ public class GameManager : GameManagerBase
         if (switchingEffectTime > 0.1f)
         {
             switchingEffectTime = 0.0f;
-            // This advances one sprite per 0.1 s and wraps to frame 0. The last sprite is never
-            // shown because the wrap happens at Length - 1.
-            if (switchIngEffectFrame < switchSp.Length - 1)
+            // This advances one sprite per 0.1 s and wraps to frame 0 after the last sprite.
+            if (switchIngEffectFrame < switchSp.Length)
             {
                 switchingImage.sprite = switchSp[switchIngEffectFrame];
                 switchIngEffectFrame++;
@@ -815,7 +814,9 @@ public class GameManager : GameManagerBase
 
                             RectTransform r_trans = selected.transform as RectTransform;
                             // The render texture takes the pixel size of the SelectedGameObject
-                            // rect. A new one is created on every open.
+                            // rect. A new one is created on every open, and the previous open's
+                            // one, still on the RawImage, is destroyed.
+                            Destroy(selected.transform.Find("RawImage").GetComponent<RawImage>().texture as RenderTexture);
                             RenderTexture rt = new RenderTexture((int)r_trans.sizeDelta.x, (int)r_trans.sizeDelta.y, 24);
                             rt.antiAliasing = 1;
                             rttCamera.targetTexture = rt;

@@ -32,9 +32,11 @@ public class PopUpPanelInput : MonoBehaviour
         }
     }
 
+    //关闭弹出框，并清除为其生成的克隆体
     private void OnClose()
     {
         GameManager.Instance.ShowPopUpWindow(null, false);
+        GameManager.Instance.CleanDimension2Children();
     }
 
     //关闭弹出框，进入展柜

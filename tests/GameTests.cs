@@ -126,6 +126,14 @@ namespace ARGlobe.Tests
             Assert.True(App.Find("SelectedGameObject").activeSelf);
             Assert.Equal("cloneGameObject", GameManager.rttCloneGo.name);
             Assert.StartsWith("埃菲尔铁塔", App.Find("Content").GetComponent<Text>().text);
+            App.Do("click Button_Close");
+            Assert.Null(GameObject.Find("cloneGameObject"));
+            Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(960f, 540f), phase = TouchPhase.Began });
+            PlayerLoop.Frame();
+            UnityEngine.EventSystems.EventSystem.current.pointerOverUI = true;
+            Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(960f, 540f), phase = TouchPhase.Ended });
+            PlayerLoop.Frame();
+            Assert.Equal(0.3f, tower.localScale.x, 3);
         }
 
         [Fact]
