@@ -278,6 +278,8 @@ public class ExhibitionInput : MonoBehaviour
         yield return new WaitForSeconds(1f);
         yield return new WaitForFixedUpdate();
         GameManager.Instance.realiyImage.SetActive(false);
+        Destroy(pic);
+        Destroy(t2d);
 
     }
 

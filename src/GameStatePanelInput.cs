@@ -118,7 +118,8 @@ public class GameStatePanelInput : MonoBehaviour
         yield return new WaitForSeconds(1f);
         yield return new WaitForFixedUpdate();
         GameManager.Instance.realiyImage.SetActive(false);
-        
+        Destroy(pic);
+        Destroy(t2d);
     }
 
     public void Update()

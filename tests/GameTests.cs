@@ -273,7 +273,10 @@ namespace ARGlobe.Tests
             App.Do("click Button_Switch");
             Assert.True(App.Find("RealityImage").activeSelf);
             Assert.Equal(CameraDeviceBaseBehaviour.DeviceType.Both, device.CameraDeviceType);
+            Sprite still = App.Find("RealityImage").GetComponent<Image>().sprite;
             App.Until(() => !App.Find("RealityImage").activeSelf, 3);
+            App.Do("wait 0.1");
+            Assert.True(still == null && still.texture == null);
             App.Do("click Button_Switch");
             Assert.Equal(CameraDeviceBaseBehaviour.DeviceType.Front, device.CameraDeviceType);
         }
