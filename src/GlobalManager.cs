@@ -196,7 +196,7 @@ public class GlobalManager : MonoBehaviour
 
     private void GetObjectStats(GameObject obj)
     {
-        Component[] filters = obj.GetComponentsInChildren<MeshFilter>();
+        Component[] filters = obj.GetComponents<MeshFilter>();
         foreach (MeshFilter f in filters)
         {
             // The triangle array can only be read from readable meshes, so triangles are counted

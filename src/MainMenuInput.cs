@@ -54,9 +54,12 @@ public class MainMenuInput : MonoBehaviour
         {
             if (Input.GetKeyDown(KeyCode.Escape))
             {
-                // The message box component is added to this object just before its Instance is
-                // used.
-                gameObject.AddComponent<GUIMessageBoxManager>();
+                // The message box component is added to this object, once, just before its
+                // Instance is used.
+                if (gameObject.GetComponent<GUIMessageBoxManager>() == null)
+                {
+                    gameObject.AddComponent<GUIMessageBoxManager>();
+                }
 
                 GUIMessageBoxManager.Instance.Show(new Vector2(0f, 0f), new Vector2(800f, 300f), "是否退出"+AppConst.AppName_CN+"?",
                     () =>

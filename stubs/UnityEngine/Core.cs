@@ -107,6 +107,7 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { foreach (var c in comps) if (c is T) return (T)(object)c; return default(T); }
+        public T[] GetComponents<T>() { var l = new List<T>(); foreach (var c in comps) if (c is T) l.Add((T)(object)c); return l.ToArray(); }
         public Component GetComponent(Type type) { foreach (var c in comps) if (type.IsInstanceOfType(c)) return c; return null; }
         public T GetComponentInChildren<T>(bool includeInactive = false) { var a = GetComponentsInChildren<T>(includeInactive); return a.Length > 0 ? a[0] : default(T); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { var l = new List<T>(); Eng.Collect(transform, includeInactive, l, true); return l.ToArray(); }
