@@ -96,6 +96,7 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
             if (www.error != null)
             {
                 Debug.Log("download commonConfigXml config.xml failed !!! www.error=" + www.error);
+                www.Dispose();
                 this.gameObject.AddComponent<GUIMessageBoxManager>();
                 GUIMessageBoxManager.Instance.Show(new Vector2(0, 0),
                     new Vector2(1000, 300), "检测资源失败，请检查网络", () => { WWWerrorButton(); }, 1);
