@@ -75,7 +75,6 @@ public class GameManager : GameManagerBase
     /// value:popUpWindowRemoveableABDic assetBundleElementName
     /// </summary>
     private Dictionary<string, string> popupWindowRemoveableABDic = new Dictionary<string, string>();
-    public GameManager() { }
     /// <summary>
     /// 魔方模式选择的数量
     /// </summary>
@@ -108,7 +107,7 @@ public class GameManager : GameManagerBase
 
     protected override void ChildStart()
     {
-        base.StartCoroutine(Initialize());
+        StartCoroutine(Initialize());
     }
 
     // 协程：等待一帧画面更新结束后执行
@@ -184,20 +183,20 @@ public class GameManager : GameManagerBase
         DestroyImmediate(generatedEarthGo);
         generatedEarthGo = null;
 
-        Transform tempe = tempEarthGo.transform.Find(AppConst.defaultMode);
-        if (tempe != null)
+        Transform tempEarth = tempEarthGo.transform.Find(AppConst.defaultMode);
+        if (tempEarth != null)
         {
-            Transform earte = earthRoot.transform.Find(AppConst.defaultMode);
-            if (earte == null)
+            Transform rootEarth = earthRoot.transform.Find(AppConst.defaultMode);
+            if (rootEarth == null)
             {
                 // The default-mode model is moved out of earth_temp only when earthRoot has no
                 // child of that name yet. earth_temp is destroyed at the end.
-                tempe.SetParent(earthRoot.transform);
-                generatedEarthGo = tempe.gameObject;
+                tempEarth.SetParent(earthRoot.transform);
+                generatedEarthGo = tempEarth.gameObject;
             }
             else
             {
-                generatedEarthGo = earte.gameObject;
+                generatedEarthGo = rootEarth.gameObject;
             }
             currentEarth = generatedEarthGo;
             if (generatedEarthGo != null)
@@ -211,11 +210,9 @@ public class GameManager : GameManagerBase
         int index = 0;
         foreach (KeyValuePair<string, List<string>> mode in ResourcesManager.Instance.modeDic)
         {
-            List<string> _refList = new List<string>();
-            List<string> _sizeList = new List<string>();
             string _key = mode.Key;
-            _refList = mode.Value;
-            _sizeList = ResourcesManager.Instance.modeSizeDic[_key];
+            List<string> _refList = mode.Value;
+            List<string> _sizeList = ResourcesManager.Instance.modeSizeDic[_key];
 
             // 0表示ab包地址
             string mode_prefab_address = _refList[0];
@@ -243,11 +240,11 @@ public class GameManager : GameManagerBase
                 item.transform.SetParent(modeContent.transform);
                 item.transform.localPosition = Vector3.zero;
                 item.transform.localScale = Vector3.one;
-                RectTransform transform = item.transform as RectTransform;
-                iconSize = transform.sizeDelta;
+                RectTransform itemTransform = item.transform as RectTransform;
+                iconSize = itemTransform.sizeDelta;
                 // The buttons are stacked downward from y = -104 with a 25 gap. For example, with
                 // a 100-high icon, index 2 sits at -104 - 250 = -354.
-                transform.anchoredPosition = startPostion + new Vector2(0f, (iconSize.y + border) * index * -1);
+                itemTransform.anchoredPosition = startPostion + new Vector2(0f, (iconSize.y + border) * index * -1);
 
                 Image icon = item.transform.GetComponent<Image>();
                 icon.sprite = Resources.Load<Sprite>("ui/mode" + index);
@@ -261,8 +258,8 @@ public class GameManager : GameManagerBase
                 // "Download" is shown.
                 if (!File.Exists(mode_prefab_path) || !GlobalManager.Instance.IsDownloadedAllResource(_key))
                 {
-                    Button toggle = item.transform.GetComponent<Button>();
-                    toggle.interactable = false;
+                    Button button = item.transform.GetComponent<Button>();
+                    button.interactable = false;
                     if (string.IsNullOrEmpty(mode_prefab_address))
                     {
                         Comingsoon.gameObject.SetActive(true);
@@ -283,7 +280,7 @@ public class GameManager : GameManagerBase
 
             if (modeSelectBar.GetComponent<ModeSelectInput>() == null)
             {
-                ModeSelectInput modeSelect = modeSelectBar.AddComponent<ModeSelectInput>();
+                modeSelectBar.AddComponent<ModeSelectInput>();
             }
             modeScrollbar.GetComponent<Scrollbar>().value = 1;
         }
@@ -307,7 +304,7 @@ public class GameManager : GameManagerBase
             }
             isSwitchingMode = true;
             currentEarth.SetActive(false);
-            Instance.HideEarth();
+            HideEarth();
             // The old mode's model is destroyed before the new prefab is generated under
             // earthRoot. The new one is then located by the mode name.
             DestroyImmediate(earthRoot.transform.Find(currentMode).gameObject);
@@ -658,13 +655,12 @@ public class GameManager : GameManagerBase
                                 ImageComp.sprite = mySp;
 
                                 float maxWidth = 650f;
-                                // ar is not used. The height is scaled to a fixed width of 650.
-                                // For example, a 300x200 flag becomes 650x433.3.
-                                float ar = ((float)mytexture.width) / ((float)mytexture.height);
+                                // The height is scaled to a fixed width of 650. For example, a
+                                // 300x200 flag becomes 650x433.3.
                                 float width = maxWidth;
-                                float heigh = mytexture.height * width / mytexture.width;
+                                float height = mytexture.height * width / mytexture.width;
                                 RectTransform r_trans = (RectTransform)ImageComp.transform;
-                                r_trans.sizeDelta = new Vector2(width, heigh);
+                                r_trans.sizeDelta = new Vector2(width, height);
                             }
                         }
                         else
@@ -760,17 +756,17 @@ public class GameManager : GameManagerBase
                                 rttCloneGo.transform.Rotate(new Vector3(-90f, 0f, 0f), Space.Self);
 
                                 float zpos = 0.0f;
-                                BoxCollider box = (BoxCollider)rttCloneGo.GetComponent<BoxCollider>();
+                                BoxCollider box = rttCloneGo.GetComponent<BoxCollider>();
                                 if (box != null)
                                 {
-                                    Vector3 size = box.center;
-                                    Vector3 halfSize = box.size;
+                                    Vector3 center = box.center;
+                                    Vector3 size = box.size;
 
                                     Vector3[] points = new Vector3[4];
-                                    points[0] = box.transform.TransformPoint(size + new Vector3(-halfSize.x, -halfSize.y, -halfSize.z) * 0.5f);
-                                    points[1] = box.transform.TransformPoint(size + new Vector3(halfSize.x, -halfSize.y, -halfSize.z) * 0.5f);
-                                    points[2] = box.transform.TransformPoint(size + new Vector3(-halfSize.x, halfSize.y, -halfSize.z) * 0.5f);
-                                    points[3] = box.transform.TransformPoint(size + new Vector3(halfSize.x, halfSize.y, -halfSize.z) * 0.5f);
+                                    points[0] = box.transform.TransformPoint(center + new Vector3(-size.x, -size.y, -size.z) * 0.5f);
+                                    points[1] = box.transform.TransformPoint(center + new Vector3(size.x, -size.y, -size.z) * 0.5f);
+                                    points[2] = box.transform.TransformPoint(center + new Vector3(-size.x, size.y, -size.z) * 0.5f);
+                                    points[3] = box.transform.TransformPoint(center + new Vector3(size.x, size.y, -size.z) * 0.5f);
 
                                     float distance1 = Vector3.Distance(points[0], points[1]);
                                     float distance2 = Vector3.Distance(points[2], points[3]);
@@ -785,7 +781,7 @@ public class GameManager : GameManagerBase
 
                                 Vector3 cameraBackPos = rttCloneGo.transform.position + new Vector3(0, 0.2f, -zpos);
                                 rttCameraGo.transform.position = cameraBackPos;
-                                rttCameraGo.transform.LookAt(rttCloneGo.transform.position + new Vector3(0, 0, 0));
+                                rttCameraGo.transform.LookAt(rttCloneGo.transform.position);
                             }
                             else if (currentEarth.name == AppConst.ModeName_Aviation)
                             {
@@ -800,7 +796,7 @@ public class GameManager : GameManagerBase
                                 rttCloneGo.transform.localRotation = Quaternion.FromToRotation(referenceVector, Direction1);
 
                                 rttCameraGo.transform.position = rttCloneGo.transform.position + new Vector3(0.0f, 0.5f, 1.0f);
-                                rttCameraGo.transform.LookAt(rttCloneGo.transform.position + new Vector3(0, 0, 0));
+                                rttCameraGo.transform.LookAt(rttCloneGo.transform.position);
                             }
                             else
                             {
@@ -808,7 +804,7 @@ public class GameManager : GameManagerBase
                                 Vector3 Direction1 = rttCloneGo.transform.position - rttCameraGo.transform.position;
                                 rttCloneGo.transform.localRotation = Quaternion.FromToRotation(referenceVector, Direction1);
                                 rttCameraGo.transform.position = rttCloneGo.transform.position + new Vector3(0.0f, 0.5f, 1.0f);
-                                rttCameraGo.transform.LookAt(rttCloneGo.transform.position + new Vector3(0, 0, 0));
+                                rttCameraGo.transform.LookAt(rttCloneGo.transform.position);
                             }
 
 
@@ -1034,17 +1030,17 @@ public class GameManager : GameManagerBase
                         rttCloneGo.transform.Rotate(new Vector3(-90f, 0f, 0f), Space.Self);
 
                         float zpos = 0.0f;
-                        BoxCollider box = (BoxCollider)rttCloneGo.GetComponent<BoxCollider>();
+                        BoxCollider box = rttCloneGo.GetComponent<BoxCollider>();
                         if (box != null)
                         {
-                            Vector3 size = box.center;
-                            Vector3 halfSize = box.size;
+                            Vector3 center = box.center;
+                            Vector3 size = box.size;
 
                             Vector3[] points = new Vector3[4];
-                            points[0] = box.transform.TransformPoint(size + new Vector3(-halfSize.x, -halfSize.y, -halfSize.z) * 0.5f);
-                            points[1] = box.transform.TransformPoint(size + new Vector3(halfSize.x, -halfSize.y, -halfSize.z) * 0.5f);
-                            points[2] = box.transform.TransformPoint(size + new Vector3(-halfSize.x, halfSize.y, -halfSize.z) * 0.5f);
-                            points[3] = box.transform.TransformPoint(size + new Vector3(halfSize.x, halfSize.y, -halfSize.z) * 0.5f);
+                            points[0] = box.transform.TransformPoint(center + new Vector3(-size.x, -size.y, -size.z) * 0.5f);
+                            points[1] = box.transform.TransformPoint(center + new Vector3(size.x, -size.y, -size.z) * 0.5f);
+                            points[2] = box.transform.TransformPoint(center + new Vector3(-size.x, size.y, -size.z) * 0.5f);
+                            points[3] = box.transform.TransformPoint(center + new Vector3(size.x, size.y, -size.z) * 0.5f);
 
                             float distance1 = Vector3.Distance(points[0], points[1]);
                             float distance2 = Vector3.Distance(points[2], points[3]);
@@ -1057,7 +1053,7 @@ public class GameManager : GameManagerBase
 
                         Vector3 cameraBackPos = rttCloneGo.transform.position + new Vector3(0, 0.2f, -zpos);
                         rttCameraGo.transform.position = cameraBackPos;
-                        rttCameraGo.transform.LookAt(rttCloneGo.transform.position + new Vector3(0, 0, 0));
+                        rttCameraGo.transform.LookAt(rttCloneGo.transform.position);
                     }
                     else
                     {
@@ -1066,7 +1062,7 @@ public class GameManager : GameManagerBase
                         rttCloneGo.transform.localRotation = Quaternion.FromToRotation(referenceVector, Direction1);
 
                         rttCameraGo.transform.position = rttCloneGo.transform.position + new Vector3(0, 0.5f, 1f);
-                        rttCameraGo.transform.LookAt(rttCloneGo.transform.position + new Vector3(0, 0, 0));
+                        rttCameraGo.transform.LookAt(rttCloneGo.transform.position);
                     }
                 }
             }
@@ -1161,8 +1157,7 @@ public class GameManager : GameManagerBase
         string path = Application.persistentDataPath + "/screenshot.png";
         System.IO.File.WriteAllBytes(path, bytes);
         Debug.Log(string.Format("截屏了一张照片: {0}", path));
-        DateTime dt = new DateTime();
-        dt = DateTime.Now;
+        DateTime dt = DateTime.Now;
         string photoName = string.Format("image{0}{1}{2}{3}.png", dt.Day, dt.Hour, dt.Minute, dt.Second);
         // On Android the photo is also copied to the DCIM album and passed to the album plugin. On
         // iOS it stays in persistent data.
@@ -1388,23 +1383,23 @@ public class GameManager : GameManagerBase
     public void FitToScreenSize(GameObject lookatObject)
     {
 
-        BoxCollider box = (BoxCollider)lookatObject.GetComponent<BoxCollider>();
+        BoxCollider box = lookatObject.GetComponent<BoxCollider>();
         if (box != null)
         {
-            float curretDit = Vector3.Distance(earthCameraGo.transform.position, lookatObject.transform.position);
+            float currentDistance = Vector3.Distance(earthCameraGo.transform.position, lookatObject.transform.position);
             // The current camera-to-object distance is handed to CameraView before the camera is
             // moved to the fitted position.
-            CameraView.Instance.upperDistance = curretDit;
+            CameraView.Instance.upperDistance = currentDistance;
             //box 的中心点
-            Vector3 size = box.center;
-            //box 的 half size
-            Vector3 halfSize = box.size;
+            Vector3 center = box.center;
+            //box 的 size
+            Vector3 size = box.size;
 
             Vector3[] points = new Vector3[4];
-            points[0] = box.transform.TransformPoint(size + new Vector3(-halfSize.x, -halfSize.y, -halfSize.z) * 0.5f);
-            points[1] = box.transform.TransformPoint(size + new Vector3(halfSize.x, -halfSize.y, -halfSize.z) * 0.5f);
-            points[2] = box.transform.TransformPoint(size + new Vector3(-halfSize.x, halfSize.y, -halfSize.z) * 0.5f);
-            points[3] = box.transform.TransformPoint(size + new Vector3(halfSize.x, halfSize.y, -halfSize.z) * 0.5f);
+            points[0] = box.transform.TransformPoint(center + new Vector3(-size.x, -size.y, -size.z) * 0.5f);
+            points[1] = box.transform.TransformPoint(center + new Vector3(size.x, -size.y, -size.z) * 0.5f);
+            points[2] = box.transform.TransformPoint(center + new Vector3(-size.x, size.y, -size.z) * 0.5f);
+            points[3] = box.transform.TransformPoint(center + new Vector3(size.x, size.y, -size.z) * 0.5f);
 
             // Only distance2, the top front edge of the box, drives the distance. distance1 is
             // computed but not used.

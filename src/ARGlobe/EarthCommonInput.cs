@@ -181,13 +181,11 @@ namespace ARGlobe
                         }
                         else
                         {
-                            Transform oldCameraTransform = GameManager.Instance.earthCameraGo.transform;
                             GameManager.Instance.earthCameraGo.transform.RotateAround(transform.position, -GameManager.Instance.earthCameraGo.transform.right, eulerY);
 
-                            // oldCameraTransform refers to the same Transform, so this measures
-                            // the camera's up after the pitch. An angle above 90 degrees to this
-                            // object's up sets reverseFlag.
-                            float dot = Vector3.Dot(oldCameraTransform.up, transform.up);
+                            // This measures the camera's up after the pitch. An angle above 90
+                            // degrees to this object's up sets reverseFlag.
+                            float dot = Vector3.Dot(GameManager.Instance.earthCameraGo.transform.up, transform.up);
                             float result = Mathf.Acos(dot) * Mathf.Rad2Deg;
                             if (result > 90f)
                                 reverseFlag = true;
