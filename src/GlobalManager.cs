@@ -91,7 +91,7 @@ public class GlobalManager : MonoBehaviour
         }
         else if (Application.identifier == "com.renbevia.arglobe.galtevik")
         {
-            GlobalManager.EasyARKey = "YOUR_EASYAR_KEY_3"; ;
+            GlobalManager.EasyARKey = "YOUR_EASYAR_KEY_3";
         }
         else if (Application.identifier == "com.weltato.arglobe.boom")
         {
@@ -114,7 +114,7 @@ public class GlobalManager : MonoBehaviour
         UseLocalResult = false;
         // SceneMgr and ResourcesManager are initialised first because the logo scene change relies
         // on them.
-        StartCoroutine(UnityAllSceneSingleton<SceneMgr>.Instance.ChangeScene("SceneLogo", false));
+        StartCoroutine(SceneMgr.Instance.ChangeScene("SceneLogo", false));
         GlobalManager.iosVerdorid = SystemInfo.deviceUniqueIdentifier;
         this.f_LastInterval = Time.realtimeSinceStartup;
         this.i_Frame = 0;

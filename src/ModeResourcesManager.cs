@@ -71,13 +71,13 @@ public class ModeResourcesManager : MonoBehaviour
         downLoadList.Clear();
         wwwDownloadedSizeDic.Clear();
         allWaitingDownloadDic.Clear();
-        List<string> urlList = new List<string>();
-        List<string> sizeList = new List<string>();
+        List<string> urlList;
+        List<string> sizeList;
 
         // An unknown module leaves every total at zero, so both finish checks are true at once.
-        if (UnityAllSceneSingleton<ResourcesManager>.Instance.modeDic.TryGetValue(mode_name, out urlList))
+        if (ResourcesManager.Instance.modeDic.TryGetValue(mode_name, out urlList))
         {
-            sizeList = UnityAllSceneSingleton<ResourcesManager>.Instance.modeSizeDic[mode_name];
+            sizeList = ResourcesManager.Instance.modeSizeDic[mode_name];
             for (int i = 0; i < urlList.Count; i++)
             {
                 this.downLoadList.Add(urlList[i]);
@@ -85,8 +85,7 @@ public class ModeResourcesManager : MonoBehaviour
                 this.wwwDownloadedSizeDic.Add(urlList[i], 0);
                 // Size strings must parse as long and line up by index with the URLs; a bad entry
                 // throws.
-                var count = long.Parse(sizeList[i]);
-                this.totalDownloadSize += count;
+                this.totalDownloadSize += long.Parse(sizeList[i]);
                 allWaitingDownloadDic.Add(urlList[i], sizeList[i]);
                 if (urlList[i].EndsWith(".zip"))
                 {
@@ -141,16 +140,16 @@ public class ModeResourcesManager : MonoBehaviour
             if (downloadingDic.Count < MAX_DOWNLOAD_REQUEST && downLoadList.Count > 0)
             {
                 string key = downLoadList[0];
-                string str = System.IO.Path.Combine(url, key).Trim();
+                string fileUrl = System.IO.Path.Combine(url, key).Trim();
                 string file = System.IO.Path.Combine(localPath, key).Trim();
                 string file_size = allWaitingDownloadDic[key];
                 // If the URL is already being fetched, the key stays at the head of the list and
                 // is tried again next frame.
-                if (!downloadingDic.ContainsKey(str))
+                if (!downloadingDic.ContainsKey(fileUrl))
                 {
-                    downloadingDic.Add(str, allWaitingDownloadDic[key]);
+                    downloadingDic.Add(fileUrl, allWaitingDownloadDic[key]);
                     downLoadList.RemoveAt(0);
-                    BeginDownload(str, file, file_size, key);
+                    BeginDownload(fileUrl, file, file_size, key);
                 }
             }
             yield return new WaitForEndOfFrame();
@@ -222,10 +221,10 @@ public class ModeResourcesManager : MonoBehaviour
                 {
                     // Zip data stays in memory and is unpacked into a folder named after the file
                     // with ".zip" removed.
-                    var z = new ZipFileData(dataPath.Replace(".zip", string.Empty), new MemoryStream(www.bytes));
+                    var zipData = new ZipFileData(dataPath.Replace(".zip", string.Empty), new MemoryStream(www.bytes));
                     lock (zipDataQueue)
                     {
-                        zipDataQueue.Enqueue(z);
+                        zipDataQueue.Enqueue(zipData);
                     }
                 }
                 else
@@ -310,16 +309,16 @@ public class ModeResourcesManager : MonoBehaviour
         }
     }
 
-    void UnCompressInMemory(string targetDirection, Stream stream)
+    void UnCompressInMemory(string targetDirectory, Stream stream)
     {
-        Debug.Log("开始解压 targetDirection=" + targetDirection);
-        if (!Directory.Exists(targetDirection))
+        Debug.Log("开始解压 targetDirection=" + targetDirectory);
+        if (!Directory.Exists(targetDirectory))
         {
-            Directory.CreateDirectory(targetDirection);
+            Directory.CreateDirectory(targetDirectory);
         }
         ShapZipUtil.ExtractZipFile(
             stream,
-            targetDirection, AppConst.ZipPwd, ProgressHandlerFun, 0.1, CompletedFileHandlerFun);
+            targetDirectory, AppConst.ZipPwd, ProgressHandlerFun, 0.1, CompletedFileHandlerFun);
         if (stream != null)
         {
             stream.Close();

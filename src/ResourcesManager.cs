@@ -61,7 +61,7 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
 
     public static void Init()
     {
-        ins = UnityAllSceneSingleton<ResourcesManager>.Instance;
+        ins = ResourcesManager.Instance;
     }
 
     private void WebErrorProcess()
@@ -283,8 +283,8 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
         GUIMessageBoxManager.Instance.Close();
         DestroyObject(this.gameObject.GetComponent<GUIMessageBoxManager>()); 
 
-        UnityAllSceneSingleton<SceneMgr>.Instance.UnloadLastScene(Util.SceneName.SceneLoading);
-        StartCoroutine(UnityAllSceneSingleton<SceneMgr>.Instance.ChangeScene(Util.SceneName.SceneMainMenu, true));
+        SceneMgr.Instance.UnloadLastScene(Util.SceneName.SceneLoading);
+        StartCoroutine(SceneMgr.Instance.ChangeScene(Util.SceneName.SceneMainMenu, true));
     }
 
     public delegate void WWWCallBack(WWW www);
@@ -387,7 +387,7 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
         zipDataQueue.Clear();
         if (GlobalManager.nextSceneName == Util.SceneName.SceneMainMenu)
         {
-            StartCoroutine(UnityAllSceneSingleton<ResourcesManager>.Instance.OnUpdateResource());
+            StartCoroutine(ResourcesManager.Instance.OnUpdateResource());
         }
         else if (GlobalManager.nextSceneName == Util.SceneName.SceneVerification)
         {
@@ -395,7 +395,7 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
             SceneLoading.totalUnCompressCount = 1;
             SceneLoading.finishLoadCount = 1;
             SceneLoading.totalLoadCount = 1;
-            StartCoroutine(UnityAllSceneSingleton<ResourcesManager>.Instance.OnUpdateResource());
+            StartCoroutine(ResourcesManager.Instance.OnUpdateResource());
         }
         else if (GlobalManager.nextSceneName == Util.SceneName.SceneGame)
         {
@@ -428,7 +428,7 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
 
             WWW www1 = null;
 
-            StartCoroutine(TryToConnectWithWWW(remoteFilesXmlUrl, 3, (WWW www) => { www1 = www; }));
+            StartCoroutine(TryToConnectWithWWW(remoteFilesXmlUrl, retryCount, (WWW www) => { www1 = www; }));
 
             while (www1 == null && string.IsNullOrEmpty(webErrorStr))
             {
@@ -453,7 +453,7 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
                         }
                     }
                     AppConst.ResourcesVersion = "v" + localVersion.Replace(".", "_");
-                    StartCoroutine(UnityAllSceneSingleton<ResourcesManager>.Instance.OnNoUpdate());
+                    StartCoroutine(ResourcesManager.Instance.OnNoUpdate());
 
                 }
                 else
@@ -559,9 +559,8 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
                         File.Delete(localFilesXmlPath);
                         updateResourceFlag = true;
 
-                        float e_time = Time.realtimeSinceStartup;
-                        float e_timee = e_time - s_time;
-                        Debug.Log("本地 读取并删除列表文件 用时 :" + e_timee + " seconds");
+                        float e_time = Time.realtimeSinceStartup - s_time;
+                        Debug.Log("本地 读取并删除列表文件 用时 :" + e_time + " seconds");
                     }
                     else
                     {
@@ -615,9 +614,8 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
                     s.Dispose();
                 }
 
-                float e_time = Time.realtimeSinceStartup;
-                float e_timee = e_time - s_time;
-                Debug.Log("远程 读取并保存列表文件 用时 :" + e_timee + " seconds");
+                float e_time = Time.realtimeSinceStartup - s_time;
+                Debug.Log("远程 读取并保存列表文件 用时 :" + e_time + " seconds");
 
                 Debug.Log("update_flag  :" + updateResourceFlag + ":" + sourceFilesXmlPath);
 
@@ -632,7 +630,7 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
                 }
 
                 Debug.Log("读取到模式数量为：" + modeDic.Count);
-                StartCoroutine(UnityAllSceneSingleton<ResourcesManager>.Instance.OnUpdateResource());
+                StartCoroutine(ResourcesManager.Instance.OnUpdateResource());
             }
             else
             {
@@ -642,7 +640,7 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
                     s.Dispose();
                 }
 
-                StartCoroutine(UnityAllSceneSingleton<ResourcesManager>.Instance.OnNoUpdate());
+                StartCoroutine(ResourcesManager.Instance.OnNoUpdate());
             }
         }
       
@@ -921,7 +919,7 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
                 }
 
 
-                List<string> local_md5_size = new List<string>();
+                List<string> local_md5_size;
 
                 //如果本地存储路径下有这个文件且 他的md5与本地保存的远程配置文件中相同 skip
                 if (File.Exists(localPathkey) && localFileDic.TryGetValue(key, out local_md5_size))
@@ -952,7 +950,6 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
                             all_item_size = long.Parse(md5_size[1]);
                         }
 
-                        string download_key = add2zip_name;
                         if (!waitingDownloadDic.ContainsKey(add2zip_name) && IsDownloadTargetWithinFolder(dataPath, add2zip_name))
                         {
                             Debug.Log("MD5与本地文件不同:"+localPathkey+",去下载文件:" + add2zip_name);
@@ -986,10 +983,8 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
                         all_item_size = long.Parse(md5_size[1]);
                     }
 
-                    string download_key = add2zip_name;
-
                     //在用户使用过程中还需要从远程下载什么文件 
-                    if (!waitingDownloadDic.ContainsKey(add2zip_name) && necessaryDownList.Contains(download_key) && IsDownloadTargetWithinFolder(dataPath, add2zip_name))
+                    if (!waitingDownloadDic.ContainsKey(add2zip_name) && necessaryDownList.Contains(add2zip_name) && IsDownloadTargetWithinFolder(dataPath, add2zip_name))
                     {
                         waitingDownloadDic.Add(add2zip_name, add2zip_size);
                         SceneLoading.totalDownloadSize += all_item_size;
@@ -1062,12 +1057,12 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
 
                 Debug.Log("url = " + url + ",,,key = "+ keyInList + ",,,localfile=" + file);
 
-                string keyLenth = waitingDownloadDic[keyInList];
+                string fileSize = waitingDownloadDic[keyInList];
                 if (!downloadingDic.ContainsKey(url))
                 {
                     downloadingDic.Add(url, waitingDownloadDic[keyInList]);
                     RemoveFirstFromDownloadQueue();
-                    BeginDownload(url, file, keyLenth, keyInList);
+                    BeginDownload(url, file, fileSize, keyInList);
                 }
 
             }
@@ -1096,10 +1091,7 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
     /// </summary>
     public bool IsDownFinish()
     {
-        int v1 = SceneLoading.finishDownloadCount;
-        int v2 = SceneLoading.totalDownloadCount;
-
-        return v1 >= v2;
+        return SceneLoading.finishDownloadCount >= SceneLoading.totalDownloadCount;
     }
     public bool IsUnCompressFinish()
     {
@@ -1261,17 +1253,17 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
         }
     }
     //解压数据
-    private void UnCompressInMemory(string targetDirection, System.IO.Stream stream)
+    private void UnCompressInMemory(string targetDirectory, System.IO.Stream stream)
     {
-        Debug.Log("开始解压 targetDirection=" + targetDirection);
+        Debug.Log("开始解压 targetDirection=" + targetDirectory);
 
-        if (!Directory.Exists(targetDirection))
+        if (!Directory.Exists(targetDirectory))
         {
-            Directory.CreateDirectory(targetDirection);
+            Directory.CreateDirectory(targetDirectory);
         }
        
         ShapZipUtil.ExtractZipFile(
-            stream, targetDirection, AppConst.ZipPwd, new ProgressHandler(this.ProgressHandlerFun), 0.1,
+            stream, targetDirectory, AppConst.ZipPwd, new ProgressHandler(this.ProgressHandlerFun), 0.1,
             new CompletedFileHandler(this.CompletedFileHandlerFun));
 
         if (stream != null)
@@ -1503,7 +1495,7 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
                 SceneLoading.finishLoadCount++;
                 yield return SceneManager.LoadSceneAsync(Util.SceneName.SceneMainMenu, LoadSceneMode.Additive);
 
-                UnityAllSceneSingleton<SceneMgr>.Instance.UnloadLastScene(Util.SceneName.SceneLoading);
+                SceneMgr.Instance.UnloadLastScene(Util.SceneName.SceneLoading);
                 
                 GlobalManager.currentSceneName = GlobalManager.nextSceneName;
 
@@ -1514,8 +1506,8 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
                 SceneLoading.totalLoadCount = 1;
                 SceneLoading.finishLoadCount++;
 
-                yield return StartCoroutine(UnityAllSceneSingleton<SceneMgr>.Instance.ChangeScene(Util.SceneName.SceneVerification, false));
-                UnityAllSceneSingleton<SceneMgr>.Instance.UnloadLastScene(Util.SceneName.SceneLoading);
+                yield return StartCoroutine(SceneMgr.Instance.ChangeScene(Util.SceneName.SceneVerification, false));
+                SceneMgr.Instance.UnloadLastScene(Util.SceneName.SceneLoading);
 
                 GlobalManager.currentSceneName = GlobalManager.nextSceneName;
 
@@ -1557,7 +1549,7 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
                 float elapsedTime = Time.realtimeSinceStartup - startTime;
                 Debug.Log("ChangeScene(SceneGame) Finished loading  " + elapsedTime + " seconds");
 
-                UnityAllSceneSingleton<SceneMgr>.Instance.UnloadLastScene(Util.SceneName.SceneLoading);
+                SceneMgr.Instance.UnloadLastScene(Util.SceneName.SceneLoading);
                 GlobalManager.currentSceneName = GlobalManager.nextSceneName;
 
                 Resources.UnloadUnusedAssets();
@@ -1587,7 +1579,7 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
     /// <returns></returns>
     public IEnumerator GenerateModePrefab(string mode_name, GameObject parentGo)
     {
-        List<string> mode_list = new List<string>();  //存储模式文件内容
+        List<string> mode_list;  //存储模式文件内容
 
         if (modeDic.ContainsKey(mode_name))  //根据mode_name匹配modeDic字典
         {
@@ -1600,7 +1592,7 @@ public class ResourcesManager : UnityAllSceneSingleton<ResourcesManager> {
                 string assetbundle_name = mode_list[0];
                 string asset_name = assetbundle_name.Substring(assetbundle_name.LastIndexOf("/") + 1);
 
-                yield return StartCoroutine(UnityAllSceneSingleton<ResourcesManager>.Instance.InstantiateGameObjectAsync(assetbundle_name, asset_name, parentGo, mode_name));
+                yield return StartCoroutine(ResourcesManager.Instance.InstantiateGameObjectAsync(assetbundle_name, asset_name, parentGo, mode_name));
             }
         }
     }
