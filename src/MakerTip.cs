@@ -9,15 +9,15 @@ public class MakerTip : MonoBehaviour {
         // Find only sees active objects with this exact name. If none exists, GetComponent throws
         // here. The names must also match the cases in OnClick.
         GameObject btnObj1 = GameObject.Find("Button1");
-        Button b = btnObj1.GetComponent<Button>();
-        b.onClick.AddListener(() =>
+        Button button1 = btnObj1.GetComponent<Button>();
+        button1.onClick.AddListener(() =>
         {
             OnClick(btnObj1);
         });
 
         GameObject btnObj2 = GameObject.Find("Button2");
-        Button e = btnObj2.GetComponent<Button>();
-        e.onClick.AddListener(() =>
+        Button button2 = btnObj2.GetComponent<Button>();
+        button2.onClick.AddListener(() =>
         {
             OnClick(btnObj2);
         });

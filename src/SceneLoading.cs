@@ -30,10 +30,6 @@ public class SceneLoading : SceneBase
 
     public static LoadingState loadingstate = LoadingState.checkupdate;
 
-	public SceneLoading ()
-	{
-	}
-
     public AsyncOperation Async
     {
         get { return _Async; }
@@ -102,7 +98,7 @@ public class SceneLoading : SceneBase
             if (result < 0.01f)
             {
                 unit = "Bytes";
-                result = (double)byteNum;
+                result = byteNum;
             }
         }
         return result.ToString("F2") + unit;
@@ -130,12 +126,12 @@ public class SceneLoading : SceneBase
             {
                 size_progress.SetActive(true);
                 size_progressText.text = "已下载 " + SizeConvert(finishDownloadSize) + " / 共 " + SizeConvert(totalDownloadSize);
-                loadingBarImg.fillAmount = (float)finishDownloadSize * 0.8f / totalDownloadSize;
+                loadingBarImg.fillAmount = finishDownloadSize * 0.8f / totalDownloadSize;
             }
             else {
                 size_progress.SetActive(true);
                 size_progressText.text = "已下载 " + finishDownloadCount + " 个 / 共 " + totalDownloadCount + " 个";
-                loadingBarImg.fillAmount = (float)finishDownloadCount * 0.8f / totalDownloadCount;
+                loadingBarImg.fillAmount = finishDownloadCount * 0.8f / totalDownloadCount;
             }
 
             zip_progress.SetActive(false);
@@ -154,7 +150,7 @@ public class SceneLoading : SceneBase
             zip_progress.SetActive(false);
             if (totalLoadCount > 0)
             {
-                loadingBarImg.fillAmount = 0.8f + (float)finishLoadCount * 0.2f / totalLoadCount;
+                loadingBarImg.fillAmount = 0.8f + finishLoadCount * 0.2f / totalLoadCount;
             }
             loadingTipText.text = "正在创建AR世界,马上开始.";
         }

@@ -24,9 +24,9 @@ public class ShareRECManager : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        foreach (string temp in System.Enum.GetNames(typeof(ButtonName)))
+        foreach (string buttonName in System.Enum.GetNames(typeof(ButtonName)))
         {
-            var go = this.transform.Find(temp).gameObject;
+            var go = this.transform.Find(buttonName).gameObject;
             if (go.activeSelf)
             {
                 EventTriggerListener.Get(go).onClick = OnButtonClick;
@@ -47,10 +47,10 @@ public class ShareRECManager : MonoBehaviour
 
     void hideItems()
     {
-        foreach (string temp in System.Enum.GetNames(typeof(ButtonName)))
+        foreach (string buttonName in System.Enum.GetNames(typeof(ButtonName)))
         {
-            GameObject go = this.transform.Find(temp).gameObject;
-            if (temp == ButtonName.rec.ToString())
+            GameObject go = this.transform.Find(buttonName).gameObject;
+            if (buttonName == ButtonName.rec.ToString())
             {
                 Image img = go.GetComponent<Image>();
                 img.color = new Color(img.color.r, img.color.g, img.color.b, 0);
@@ -67,10 +67,10 @@ public class ShareRECManager : MonoBehaviour
 
     void showItems()
     {
-        foreach (string temp in System.Enum.GetNames(typeof(ButtonName)))
+        foreach (string buttonName in System.Enum.GetNames(typeof(ButtonName)))
         {
-            GameObject go = this.transform.Find(temp).gameObject;
-            if (temp == ButtonName.rec.ToString())
+            GameObject go = this.transform.Find(buttonName).gameObject;
+            if (buttonName == ButtonName.rec.ToString())
             {
                 Image img = go.GetComponent<Image>();
                 img.color = new Color(img.color.r, img.color.g, img.color.b, 1);
